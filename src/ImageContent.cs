@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ImageContent : MonoBehaviour
+{
+	private void OnEnable()
+	{
+		// Plays the clip on this object every time the card becomes active.
+		base.gameObject.GetComponent<AudioSource>().Play();
+	}
+}
