@@ -40,7 +40,7 @@ public class GameKeoThaNewController : MonoBehaviour
 
     void Start()
     {
-        
+        PlayGame(cauHoiHienTai);
     }
 
     void PlayGame(int cauHoiHienTai)
@@ -55,7 +55,7 @@ public class GameKeoThaNewController : MonoBehaviour
     IEnumerator _playGame(int cauHoiHienTai)
     {
         // Update so cau hoi
-        Round.text =  cauHoiHienTai.ToString() + "/" + listDataGameKeoThaNew.Count.ToString();
+        Round.text =  (cauHoiHienTai + 1).ToString() + "/" + listDataGameKeoThaNew.Count.ToString();
         // end
 
         spriteQues.sprite = listDataGameKeoThaNew[cauHoiHienTai].spriteQues;

@@ -61,7 +61,7 @@ public class ItemGameKeoThaNew : MonoBehaviour, IDragHandler, IEventSystemHandle
         }
         else
         {
-            pos = transform.localPosition;
+            transform.localPosition = pos;
         }
         
         GetComponent<Image>().DOFade(1, 0);

@@ -71,6 +71,8 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     private GameSubSchool _gameSubSchool;
     [SerializeField]
     private GameRoundSchool _gameRoundSchool;
+    [SerializeField]
+    private GameProgressSchool _gameProgressSchool;
     private int mCurrentPartId = -1;
     private int mCurrentRound = -1;
     /*************************************************
@@ -699,6 +701,15 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         // _countGame starts at -1 in Start and holds the real game count only after this line.
         // DoActionAfterShowRoundSticker reads it.
         DataManager.Instance.quanoLioConfig._countGame = listGame.Count;
+        if (DataManager.Instance.quanoLioConfig._isShowProgressGame)
+        {
+            _gameProgressSchool.InitData(listGame.Count);
+            _gameProgressSchool.ShowCurrentProgressGame(serialStep);
+        }
+        else
+        {
+            _gameProgressSchool.gameObject.SetActive(false);
+        }
         
         if (listGame.Count > 0)
         {
@@ -1021,6 +1032,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 if (i == serialStep)
                 {
                     listGame[i].SetActive(true);
+                    _gameProgressSchool.ShowCurrentProgressGame(serialStep);
                     ResetSub();
                     UpdateRoundGame();
                     UpdateVolumeVideo(i);

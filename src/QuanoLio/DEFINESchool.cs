@@ -138,7 +138,7 @@ namespace QuanoLio
 
             // A finished level moves one step up, capped at 3. For example, finished 225 (level 2)
             // gives 3, and finished 230 (level 3) also stays at 3.
-            if (APIRequest.instance.profileUser.data.levelInfosSchool.Any(x => x.Key.Equals(_levelIdLast.ToString())))
+            if (APIRequest.instance.profileUser.data != null && APIRequest.instance.profileUser.data.levelInfosSchool.Any(x => x.Key.Equals(_levelIdLast.ToString())))
             {
                 if (APIRequest.instance.profileUser.data.levelInfosSchool[_levelIdLast.ToString()].isFinishedLevel)
                 {
@@ -152,9 +152,7 @@ namespace QuanoLio
             }
             else
             {
-                // This branch reads schoolLastLog.levelid, which may be reached even when the null
-                // check above set 224.
-                return getLevelByLevelId(APIRequest.instance.profileUser.data.schoolLastLog.levelid);
+                return getLevelByLevelId(APIRequest.instance.profileUser.data?.schoolLastLog?.levelid ?? _levelIdLast);
             }
         }
 

@@ -21,12 +21,13 @@ namespace QuanoLio
 
         private void OnEnable()
         {
-            // Each enable starts a new fetch, while the success counter is never reset.
+            // Each enable starts a new fetch.
             GetDataLesson().Forget();
         }
 
         private async UniTaskVoid GetDataLesson()
         {
+            _indexTotalGetPartSuccess = 0;
             for (int i = 0; i < LessonAndPartIdentity.partIdentity.Count; i++)
             {
                 GetDataPartOfLesson(LessonAndPartIdentity.partIdentity[i].partIdentity);

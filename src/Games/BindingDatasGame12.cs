@@ -1,0 +1,4 @@
+public class BindingDatasGame12 : SchoolGameBase
+{
+    public int gameID;
+}

@@ -1,0 +1,7 @@
+namespace Game_2
+{
+    public class BindingDatasGame2 : SchoolGameBase
+    {
+        public int gameID;
+    }
+}

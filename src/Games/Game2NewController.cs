@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Game2NewController : MonoBehaviour
+{
+    public int gameId;
+}

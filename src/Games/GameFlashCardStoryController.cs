@@ -1,0 +1,4 @@
+public class GameFlashCardStoryController : SchoolGameBase
+{
+    public int gameID;
+}

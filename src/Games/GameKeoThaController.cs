@@ -1,0 +1,4 @@
+public class GameKeoThaController : SchoolGameBase
+{
+    public int gameId;
+}

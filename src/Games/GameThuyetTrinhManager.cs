@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GameThuyetTrinhManager : MonoBehaviour
+{
+    public int gameID;
+}

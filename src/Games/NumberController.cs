@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NumberController : MonoBehaviour
+{
+    public int gameId;
+}
