@@ -176,7 +176,12 @@ namespace UnityEngine
         }
 
         // The first active scene object with that name, depth first, roots in creation order.
-        public static GameObject Find(string name) => SceneObjects().Find(go => go.name == name);
+        // "Item#2" is the second active object named Item.
+        public static GameObject Find(string name)
+        {
+            string[] parts = name.Split('#');
+            return SceneObjects().Where(go => go.name == parts[0]).Skip(parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0).FirstOrDefault();
+        }
 
         // The plain screen: each active scene object on a line, indented by depth, with what it shows.
         public static string Screen()
@@ -207,7 +212,8 @@ namespace UnityEngine
         {
             string text = (c as Text)?.text ?? (c as TMP_Text)?.text;
             string s = string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"";
-            s += Show("sprite", (c as Image)?.sprite?.name) + Show("texture", (c as RawImage)?.texture?.name);
+            Sprite sp = (c as Image)?.sprite;
+            s += Show("sprite", sp == null ? null : sp.name != "" ? sp.name : sp.rect.width + "x" + sp.rect.height) + Show("texture", (c as RawImage)?.texture?.name);
             s += c is Graphic g ? Show("color", g.color, "#FFFFFFFF") : "";
             s += c is Image image ? Show("fill", Mathf.Show(image.fillAmount), "1") + (image.enabled ? "" : " off") : "";
             s += c is Button button && !button.interactable ? " (disabled)" : "";
