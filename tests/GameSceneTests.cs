@@ -125,7 +125,10 @@ public class GameSceneTests
         foreach (bool isPartFinal in new[] { false, true })
         {
             string points = Path.Combine(Program.ServerFolder(), "upload", "points_1.json");
-            File.Delete(points);
+            if (File.Exists(points))
+            {
+                File.Delete(points);
+            }
             Enter();
             DataManager.Instance.jalnenixKeyBool.isPartFinal = isPartFinal;
             NextCard();
