@@ -35,10 +35,13 @@ public class LessonDownloadTests
         Assert.Equal(1f, GameDataPool.resources["201"].allAudio["audio"][0].audio.length);
         Assert.True(File.Exists(Application.persistentDataPath + "/AudioClip/11/intro_201.wav"));
 
-        Engine.Reports.Clear();
-        Engine.Find("PanelDownload").SetActive(false);
-        EventDispatcher.Instance.PostEvent(EventID.HOME_SHOW_DOWNLOAD, null);
-        Assert.True(Engine.RunUntil(() => Reported("event CAN_DOWNLOAD"), 5));
+        for (int i = 0; i < 2; i++)
+        {
+            Engine.Reports.Clear();
+            Engine.Find("PanelDownload").SetActive(false);
+            EventDispatcher.Instance.PostEvent(EventID.HOME_SHOW_DOWNLOAD, null);
+            Assert.True(Engine.RunUntil(() => Reported("event CAN_DOWNLOAD"), 5));
+        }
     }
 
     [Fact]
