@@ -9,8 +9,6 @@ namespace MiniGameFrameWork
         public ISpeakHandler mIspeakHandler;
         public bool isPaused;
 
-        private int mGameId;
-
         public void SetGameId(int gameId)
         {
             mGameId = gameId;

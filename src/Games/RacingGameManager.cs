@@ -7,17 +7,9 @@ namespace RacingGame
     /// </summary>
     public class GameManager : SchoolGameBase
     {
-        private AssetBundle mBundle;
-        private int mGameId;
-
         public void SetBundleData(AssetBundle bundle)
         {
             mBundle = bundle;
-        }
-
-        public void SetGameID(int gameId)
-        {
-            mGameId = gameId;
         }
     }
 }

@@ -7,12 +7,19 @@ using UnityEngine;
 /// </summary>
 public class SchoolGameBase : MonoBehaviour
 {
+    protected int mGameId;
+    protected AssetBundle mBundle;
     protected Action<int> mIntroStateCallback;
     protected Action<int, int> mNextRoundCallback;
     protected Action<int, int> mGetRoundCallback;
     protected Action<int> mEndgame;
     protected Action<int, int, string, int, int, string, string> mUpPointHandler;
     protected Action<int, int, int, string, string> mUpFinalPointHandler;
+
+    public void SetGameID(int gameId)
+    {
+        mGameId = gameId;
+    }
 
     public void RegisterIntroStateCallback(Action<int> callback)
     {

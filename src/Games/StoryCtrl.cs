@@ -10,17 +10,9 @@ namespace StoryGame
         public CustomSpeechRecognizer customSpeechRecognizer;
         public bool isPaused;
 
-        private AssetBundle mBundle;
-        private int mGameId;
-
         public void AssignBundle(AssetBundle bundle)
         {
             mBundle = bundle;
-        }
-
-        public void SetGameID(int gameId)
-        {
-            mGameId = gameId;
         }
 
         public void OnPauseGame()
