@@ -64,14 +64,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(p => p.Key + "=" + Regex.Escape(p.Value)));
 
         internal static void Reload() => values = null;
@@ -157,7 +149,7 @@ namespace UnityEngine
 
     // file:// is read (or, with a body, written) at once; http(s) goes through HttpClient as real work that
     // the frame loop waits for between frames.
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient http = new HttpClient();
         readonly string url;
@@ -235,8 +227,6 @@ namespace UnityEngine
         {
             return error == null ? AudioClip.FromWav(Path.GetFileNameWithoutExtension(Uri.UnescapeDataString(url.Split('?')[0])), bytes) : null;
         }
-
-        public void Dispose() => data = null;
 
         static async Task<byte[]> Fetch(string url, byte[] body)
         {

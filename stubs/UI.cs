@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
-        public void RemoveAllListeners() => listeners.Clear();
-
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToArray())
@@ -101,8 +99,6 @@ namespace UnityEngine.UI.Extensions
     public class ScrollSnap : Behaviour
     {
         int page;
-
-        public int CurrentPage() => page;
 
         public void NextScreen() => ChangePage(page + 1);
 

@@ -49,12 +49,6 @@ namespace Cysharp.Threading.Tasks
             return WaitUntil(() => Engine.gameTime >= until);
         }
 
-        public static UniTask Yield()
-        {
-            int now = Engine.tick;
-            return WaitUntil(() => Engine.tick > now);
-        }
-
         internal static void Watch(Task task)
         {
             if (task != null)
