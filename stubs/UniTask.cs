@@ -22,8 +22,6 @@ namespace Cysharp.Threading.Tasks
         // An exception is logged, not thrown.
         public void Forget() => Watch(task);
 
-        public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(Task.FromResult(value));
-
         // Checked once a frame (step g); a throwing predicate faults the task.
         public static UniTask WaitUntil(Func<bool> predicate)
         {
