@@ -86,9 +86,7 @@ namespace UnityEngine
             Array.ForEach(doomed, DestroyNow);
             Time.deltaTime = FrameTime * Time.timeScale;
             gameTime += Time.deltaTime;
-            Time.time = (float)gameTime;
             Time.unscaledTime += FrameTime;
-            Time.frameCount++;
             Input.down = null;
         }
 
@@ -115,12 +113,11 @@ namespace UnityEngine
             touching.Clear();
             context.queue.Clear();
             SceneManager.Clear();
-            Resources.Clear();
             pressed = Input.down = null;
             building = false;
-            tick = Time.frameCount = 0;
+            tick = 0;
             gameTime = 0;
-            Time.time = Time.unscaledTime = 0f;
+            Time.unscaledTime = 0f;
             Time.timeScale = 1f;
             Time.deltaTime = FrameTime;
             AudioListener.pause = false;
@@ -213,7 +210,7 @@ namespace UnityEngine
             string text = (c as Text)?.text ?? (c as TMP_Text)?.text;
             string s = string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"";
             Sprite sp = (c as Image)?.sprite;
-            s += Show("sprite", sp == null ? null : sp.name != "" ? sp.name : sp.rect.width + "x" + sp.rect.height) + Show("texture", (c as RawImage)?.texture?.name);
+            s += Show("sprite", sp == null ? null : sp.name != "" ? sp.name : sp.rect.width + "x" + sp.rect.height);
             s += c is Graphic g ? Show("color", g.color, "#FFFFFFFF") : "";
             s += c is Image image ? Show("fill", Mathf.Show(image.fillAmount), "1") + (image.enabled ? "" : " off") : "";
             s += c is Button button && !button.interactable ? " (disabled)" : "";

@@ -39,18 +39,16 @@ namespace UnityEngine
         }
     }
 
-    // Plays while the real time since Play is under the clip's length (or forever with loop), as sound
+    // Plays while the real time since Play is under the clip's length, as sound
     // goes on when the game is paused.
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public bool loop;
         [NonSerialized] bool playing;
         [NonSerialized] bool paused;
         [NonSerialized] double startTime;
 
-        public bool isPlaying => playing && !paused && clip != null && (loop || Time.unscaledTime - startTime < clip.length);
+        public bool isPlaying => playing && !paused && clip != null && Time.unscaledTime - startTime < clip.length;
 
         public void Play()
         {
@@ -128,13 +126,11 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+            return new Sprite { rect = rect };
         }
     }
 
@@ -146,8 +142,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-
-        public Material(Shader shader) => this.shader = shader;
     }
 
     public class Renderer : Component

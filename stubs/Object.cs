@@ -26,8 +26,6 @@ namespace UnityEngine
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Copier.Copy(original, parent);
 
         // Takes effect at the end of the frame.
@@ -71,10 +69,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public Transform transform { get; }
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
@@ -90,8 +84,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => Components<T>().FirstOrDefault();
-
-        public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
@@ -140,14 +132,10 @@ namespace UnityEngine
 
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
-        public bool CompareTag(string tag) => gameObject.CompareTag(tag);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
     }
 

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's platform services: Application, PlayerPrefs (a file), Caching, Resources (what
-// the host registers), AssetBundle, WWW (file:// and HttpClient) and AsyncOperation.
+// Stand-in for UnityEngine's platform services: Application, PlayerPrefs (a file), Caching, Resources (holds
+// nothing), AssetBundle, WWW (file:// and HttpClient) and AsyncOperation.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,16 +23,13 @@ namespace UnityEngine
     {
         WindowsPlayer,
         OSXPlayer,
-        LinuxPlayer,
-        Android,
-        IPhonePlayer
+        LinuxPlayer
     }
 
     public static class Application
     {
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static bool isPlaying => true;
 
         // The folder named by QUANOLIO_DATA, else quanolio-data in the temp folder.
         public static string persistentDataPath => Directory.CreateDirectory(Environment.GetEnvironmentVariable("QUANOLIO_DATA") is string path
@@ -76,21 +73,8 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
-
-        // Not Unity's: the host puts an asset at a path (a GameObject becomes a prefab).
-        public static void Register(string path, Object asset)
-        {
-            if (asset is GameObject go)
-            {
-                Engine.MakePrefab(go);
-            }
-            assets[path] = asset;
-        }
-
-        public static Object Load(string path) => assets.TryGetValue(path, out Object asset) ? asset : null;
-
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
+        // The app's built-in assets are not here: a load finds nothing.
+        public static T Load<T>(string path) where T : Object => null;
 
         public static AsyncOperation UnloadUnusedAssets()
         {
@@ -98,8 +82,6 @@ namespace UnityEngine
             op.Done();
             return op;
         }
-
-        internal static void Clear() => assets.Clear();
     }
 
     public class AsyncOperation : YieldInstruction

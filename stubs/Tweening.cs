@@ -10,17 +10,12 @@ namespace DG.Tweening
     public enum LoopType
     {
         Restart,
-        Yoyo,
-        Incremental
+        Yoyo
     }
 
     public enum Ease
     {
-        Unset,
-        Linear,
-        InQuad,
-        OutQuad,
-        InOutQuad
+        Linear
     }
 
     public class Tween

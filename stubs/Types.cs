@@ -17,7 +17,6 @@ namespace UnityEngine
         public static Vector2 one => new Vector2(1f, 1f);
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
@@ -56,7 +55,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a = 1f) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
 
         public static Color white => new Color(1f, 1f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public override string ToString() => "#" + string.Concat(new[] { r, g, b, a }.Select(v => ((int)Math.Round(Mathf.Clamp01(v) * 255f)).ToString("X2")));
     }
@@ -100,10 +98,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; } = Engine.FrameTime;
-        public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
     }
 
     // Log lines go to standard error, so they do not mix with the screen and the reports on standard output.

@@ -70,8 +70,6 @@ namespace Cysharp.Threading.Tasks
         internal UniTask(Task<T> task) => this.task = task;
 
         public TaskAwaiter<T> GetAwaiter() => (task ?? Task.FromResult(default(T))).GetAwaiter();
-
-        public void Forget() => UniTask.Watch(task);
     }
 
     [AsyncMethodBuilder(typeof(AsyncUniTaskVoidMethodBuilder))]
