@@ -25,6 +25,7 @@ public class ItemGameKeoThaNew : MonoBehaviour, IDragHandler, IEventSystemHandle
     {
         obj = this.gameObject;
         pos = this.gameObject.transform.localPosition;
+        GameKeoThaNewController.instante.boolStayTrigger = false;
         // Stops the idle pulse before starting the wobble, so the two tweens do not fight over the
         // transform.
         transform.DOKill();
@@ -53,8 +54,8 @@ public class ItemGameKeoThaNew : MonoBehaviour, IDragHandler, IEventSystemHandle
     {
         GetComponent<CanvasGroup>().blocksRaycasts = true;
 
-        // The shared flag is set by a drop zone's OnDrop and cleared when that zone's trigger is
-        // exited.
+        // The shared flag is cleared when this item is picked up and set by a drop zone's OnDrop, so
+        // it tells of this drop only.
         if (GameKeoThaNewController.instante.boolStayTrigger)
         {
             Debug.Log("abccccccccccc");

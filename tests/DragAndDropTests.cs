@@ -41,6 +41,10 @@ public class DragAndDropTests
         Assert.True(GameKeoThaNewController.instante.boolStayTrigger);
         Engine.Run(0.05f);
         Assert.NotEqual(0f, Engine.Find("Zone(Clone)").transform.localEulerAngles.z);
+
+        GameObject bird = Engine.Find("Item(Clone)#3");
+        Engine.Drag(bird, new Vector2(-50, 120));
+        Assert.Equal(new Vector3(200, -250, 0), bird.transform.localPosition);
     }
 
     [Fact]
