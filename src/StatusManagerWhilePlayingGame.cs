@@ -1142,6 +1142,8 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         IntroGamesController.UpPointByPart().Forget();
         
+        Time.timeScale = 1;
+        SoundManager.instance.PlayFxAndMusic();
         DataManager.Instance.jalnenixKeyBool.isFromSceneGame = true;
         if (DataManager.Instance.jalnenixKeyBool.isPartFinal)
         {

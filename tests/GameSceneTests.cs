@@ -140,6 +140,8 @@ public class GameSceneTests
             Engine.Frame();
             Assert.Equal(isPartFinal ? Define.SCENE_PART_RATING : DEFINESchool.SCENE_HOME, SceneManager.GetActiveScene().name);
             Assert.True(DataManager.Instance.jalnenixKeyBool.isFromSceneGame);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(AudioListener.pause);
             JObject sent = JObject.Parse(File.ReadAllText(points));
             Assert.Equal(100, (int)sent["steps"]["102"]["point"]);
         }
