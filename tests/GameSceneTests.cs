@@ -52,6 +52,21 @@ public class GameSceneTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(Engine.Find("IntroPanel"));
         Assert.Equal(new[] { "play cat" }, Engine.Reports);
+
+        // A server that lacks one of the part's pictures: the failure stays on the loading panel.
+        string server = Path.Combine(Path.GetTempPath(), "quanolio-server-" + System.Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(Program.ServerFolder(), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(server, Path.GetRelativePath(Program.ServerFolder(), file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        File.Delete(Path.Combine(server, "img", "bird.png"));
+        TestApp.Start(null);
+        LocalPathUtils.domain = "file://" + server + "/";
+        SceneManager.LoadScene(DEFINESchool.SCENE_GAME);
+        Engine.Run(3);
+        Assert.Equal("Download failed", TestApp.Text("Progress"));
     }
 
     [Fact]
@@ -84,17 +99,26 @@ public class GameSceneTests
     public void ContinueShowsTheRoundStickerWhilePausedAndMovesToTheNextGame()
     {
         Enter();
+        APIRequest.instance.school_PartInfo.data.lstGame[1].roundList[1].sticker = "img/missing.png";
         NextCard();
         NextCard();
         TestApp.Click("ButtonContinue");
         Assert.NotNull(Engine.Find("StickerPanel"));
         Assert.True(AudioListener.pause);
-        Assert.Equal(new Vector2(150, 150), TestApp.Find<Image>("StickerImage").sprite.rect.size);
+        Image sticker = TestApp.Find<Image>("StickerImage");
+        Assert.Equal(new Vector2(150, 150), sticker.sprite.rect.size);
         Assert.Equal("red", Card());
 
         Engine.Run(2.5f);
         Assert.Null(Engine.Find("StickerPanel"));
         Assert.False(AudioListener.pause);
+
+        // The last round's sticker is missing on the server: the first round's is not shown again.
+        Engine.Run(4);
+        NextCard();
+        TestApp.Click("ButtonContinue");
+        Engine.Run(1);
+        Assert.Null(sticker.sprite);
     }
 
     [Fact]

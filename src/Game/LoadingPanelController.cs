@@ -19,7 +19,11 @@ public class LoadingPanelController : MonoBehaviour
 
     public void SetCurrentDownloadGames(DataGameMapper mapper)
     {
-        mapper.RegisterDownloadError((content, code, error) => _txtProgress.text = "Download failed");
+        mapper.RegisterDownloadError((content, code, error) =>
+        {
+            isStartGetResourcesGame = false;
+            _txtProgress.text = "Download failed";
+        });
     }
 
     private void Update()

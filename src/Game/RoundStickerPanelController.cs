@@ -29,6 +29,7 @@ public class RoundStickerPanelController : MonoBehaviour
     public void Init(int stepId, int round)
     {
         string url = APIRequest.instance.GetStickerInStepAndRound(stepId, round);
+        _imgSticker.sprite = null;
         DEFINESchool.LoadImage(url, _imgSticker, $"{Application.persistentDataPath}/Sticker/{System.IO.Path.GetFileName(url)}");
         _panel.SetActive(true);
         StartCoroutine(ShowSticker(stepId));
