@@ -54,13 +54,7 @@ public class GameSceneTests
         Assert.Equal(new[] { "play cat" }, Engine.Reports);
 
         // A server that lacks one of the part's pictures: the failure stays on the loading panel.
-        string server = Path.Combine(Path.GetTempPath(), "quanolio-server-" + System.Guid.NewGuid().ToString("N"));
-        foreach (string file in Directory.GetFiles(Program.ServerFolder(), "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(server, Path.GetRelativePath(Program.ServerFolder(), file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
+        string server = TestApp.CopyServer();
         File.Delete(Path.Combine(server, "img", "bird.png"));
         TestApp.Start(null);
         LocalPathUtils.domain = "file://" + server + "/";

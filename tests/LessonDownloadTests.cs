@@ -4,6 +4,7 @@ using System.Linq;
 using Cysharp.Threading.Tasks;
 using QuanoLio;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -42,6 +43,24 @@ public class LessonDownloadTests
             EventDispatcher.Instance.PostEvent(EventID.HOME_SHOW_DOWNLOAD, null);
             Assert.True(Engine.RunUntil(() => Reported("event CAN_DOWNLOAD"), 5));
         }
+    }
+
+    [Fact]
+    public void LeavingTheHomeSceneWhileAPartFailsToDownloadSavesNoLesson()
+    {
+        string server = TestApp.CopyServer();
+        File.Delete(Path.Combine(server, "img", "bird.png"));
+        TestApp.Start(DEFINESchool.SCENE_HOME);
+        LocalPathUtils.domain = "file://" + server + "/";
+        EventDispatcher.Instance.PostEvent(EventID.HOME_SHOW_DOWNLOAD, null);
+        Assert.True(Engine.RunUntil(() => Reported("event CAN_DOWNLOAD"), 5));
+        TestApp.Click("ButtonDownload");
+        Engine.Run(1);
+        Assert.True(DEFINESchool.isDownloadError);
+
+        SceneManager.LoadScene("GradeClass");
+        Engine.Run(1);
+        Assert.NotEqual(11, PlayerPrefs.GetInt(DEFINESchool.LESSON_HAS_DOWNLOADED));
     }
 
     [Fact]

@@ -36,6 +36,21 @@ public static class TestApp
         }
     }
 
+    /// <summary>
+    /// A copy of the sample server in a temp folder, for a test that changes its files.
+    /// </summary>
+    public static string CopyServer()
+    {
+        string server = Path.Combine(Path.GetTempPath(), "quanolio-server-" + Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(Program.ServerFolder(), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(server, Path.GetRelativePath(Program.ServerFolder(), file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        return server;
+    }
+
     public static T Find<T>(string name) where T : Component
     {
         GameObject go = Engine.Find(name);

@@ -90,6 +90,13 @@ namespace QuanoLio
             {
                 return DEFINESchool._totalPartLoaded == DEFINESchool._totalPartNeedDownload;
             });
+
+            // OnDestroy clears both counters, which also ends this wait, so a destroyed component
+            // records nothing.
+            if (this == null)
+            {
+                return;
+            }
             
             // The lesson is recorded as downloaded only after all parts succeed, which
             // _hasDownloadLesson relies on.
