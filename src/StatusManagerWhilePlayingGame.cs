@@ -248,6 +248,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 mGamePlaceholder.gameObject.SetActive(false);
                 listAssetBundle.Add(myLoadedAssetBundle);
             }
+            else
+            {
+                myLoadedAssetBundle.Unload(true);
+            }
         }
         else
         {
@@ -351,6 +355,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
                     mGamePlaceholder.gameObject.name = "GameExtraTracing";
                 }
+                else
+                {
+                    myLoadedAssetBundle.Unload(true);
+                }
             }
         }
 
@@ -399,6 +407,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
                     mGamePlaceholder.name = "GameExtra";
                 }
+                else
+                {
+                    myLoadedAssetBundle.Unload(true);
+                }
             }
         }
     }
@@ -443,6 +455,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             }
             else
             {
+                myLoadedAssetBundle.Unload(true);
                 return null;
             }
         }
@@ -479,17 +492,18 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     yield return StartCoroutine(LoadExtraGame((eGamePlatform) platform_id, getPartResources.listStepsId[i],
                         path, gameRoot));
 
-                    // A racing extra game is not added to listGame. The default camera and canvas
-                    // are turned off so the game's own view is used.
-                    if (platform_id == (int) eGamePlatform.G_PLATFORM_EXTRA_RACING)
+                    // A racing extra game that loaded is not added to listGame. The default camera
+                    // and canvas are turned off so the game's own view is used. Any other extra
+                    // game takes its step's entry, null when it failed to load.
+                    if (platform_id == (int) eGamePlatform.G_PLATFORM_EXTRA_RACING && mGamePlaceholder)
                     {
                         mDefaultCamera.SetActive(false);
                         mDefaultCanvas.SetActive(false);
                     }
-                    else if (mGamePlaceholder)
+                    else
                     {
                         listGame.Add(mGamePlaceholder);
-                        mGamePlaceholder.SetActive(false);
+                        mGamePlaceholder?.SetActive(false);
                         mGamePlaceholder = null;
                     }
                 }
@@ -498,12 +512,18 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     GameObject Story = LoadStoryLvl3Game((eGamePlatform) platform_id, getPartResources.listStepsId[i],
                         path, gameRoot);
                     // A null is added when the story package or its prefab fails to load. That
-                    // keeps the indexes aligned, but SetActive on a null entry will throw later.
+                    // keeps the indexes aligned, and every use of listGame skips a null entry.
                     listGame.Add(Story);
                 }
                 else if (platform_id >= (int) eGamePlatform.G_PLATFORM_MINI_GAME)
                 {
                     AssetBundle bundle = GameLoader.Instance.GetAssetBundle(path);
+                    if (bundle == null)
+                    {
+                        // As with a story that fails to load, the step keeps a null entry.
+                        listGame.Add(null);
+                        continue;
+                    }
                     IBigGame instanceGame =
                         GameLoader.Instance.LoadGame(bundle, (eGamePlatform) platform_id, gameRoot);
 
@@ -520,6 +540,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 {
                     yield return StartCoroutine(LoadMiniGame(path, gameRoot, game_id.ToString()));
 
+                    // The step keeps a null entry when its package fails or has no EduMiniGame, so
+                    // the indexes stay aligned.
+                    listGame.Add(null);
                     if (mGamePlaceholder != null)
                     {
                         var eduMiniGame = mGamePlaceholder.GetComponent<MiniGameFrameWork.EduMiniGame>();
@@ -535,9 +558,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                             eduMiniGame.RegisterNextRoundCallback(ShowStickerByStepAndRound);
                             eduMiniGame.RegisterGetRoundCallback(GetCurrentRound);
                             eduMiniGame.mIspeakHandler?.SetSpeechPlugin(customSpeechRecognizer);
-                            // A mini game without an EduMiniGame component is not added to the
-                            // list, so the step indexes shift by one from this point.
-                            listGame.Add(mGamePlaceholder);
+                            listGame[listGame.Count - 1] = mGamePlaceholder;
                         }
 
                         mGamePlaceholder = null;
@@ -722,8 +743,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 UpdateVolumeVideo(0);
             }
 
-            // listGame[0] is only null-checked above. A null first entry throws here.
-            var temp = listGame[0].GetComponent<MiniGameFrameWork.EduMiniGame>();
+            var temp = listGame[0]?.GetComponent<MiniGameFrameWork.EduMiniGame>();
             if (temp)
             {
                 yield return new WaitForSeconds(0.1f);
@@ -1031,13 +1051,13 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             {
                 if (i == serialStep)
                 {
-                    listGame[i].SetActive(true);
+                    listGame[i]?.SetActive(true);
                     _gameProgressSchool.ShowCurrentProgressGame(serialStep);
                     ResetSub();
                     UpdateRoundGame();
                     UpdateVolumeVideo(i);
                     StartCoroutine(WaitToIntroMiniGame(listGame[i]));
-                    if (listGame[i].CompareTag("Video"))
+                    if (listGame[i] != null && listGame[i].CompareTag("Video"))
                     {
                         buttonPause.SetActive(false);
                         ShowIntroGuideBtn(false);
@@ -1050,12 +1070,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 }
                 else
                 {
-                    listGame[i].SetActive(false);
+                    listGame[i]?.SetActive(false);
                 }
             }
             else
             {
-                listGame[i].SetActive(false);
+                listGame[i]?.SetActive(false);
                 OnPartEnded();
                 break;
             }
@@ -1064,7 +1084,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
     private IEnumerator WaitToIntroMiniGame(GameObject mMiniGame)
     {
-        var eMinigame = mMiniGame.GetComponent<MiniGameFrameWork.EduMiniGame>();
+        var eMinigame = mMiniGame?.GetComponent<MiniGameFrameWork.EduMiniGame>();
 
         if (eMinigame)
         {
@@ -1166,12 +1186,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     }
 
     /// <summary>
-    /// listGame[serialStep] is read with no upper-bound check. After the last step, serialStep
-    /// equals Count and this throws.
+    /// Nothing is played after the last step, when serialStep equals Count, or for a step whose
+    /// game failed to load.
     /// </summary>
     public virtual void PlayCurrentVideo()
     {
-        if (listGame != null && listGame.Count > 0)
+        if (listGame != null && serialStep < listGame.Count && listGame[serialStep] != null)
         {
             if (listGame[serialStep].CompareTag("Video") && listGame[serialStep].activeSelf)
             {
@@ -1182,7 +1202,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
     protected virtual void PauseCurrentVideo()
     {
-        if (listGame != null && listGame.Count > 0)
+        if (listGame != null && serialStep < listGame.Count && listGame[serialStep] != null)
         {
             if (listGame[serialStep].CompareTag("Video") && listGame[serialStep].activeSelf)
             {
@@ -1208,7 +1228,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
             PauseCurrentVideo();
             SoundManager.instance.PauseFxAndMusic();
-            if (serialStep < listGame.Count)
+            if (serialStep < listGame.Count && listGame[serialStep] != null)
             {
                 var tmpGame = listGame[serialStep].GetComponent<MiniGameFrameWork.EduMiniGame>();
                 if (tmpGame)
@@ -1238,7 +1258,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
     public virtual void OnStepResume()
     {
-        if (serialStep < listGame.Count)
+        if (serialStep < listGame.Count && listGame[serialStep] != null)
         {
             var tmpGame = listGame[serialStep].GetComponent<MiniGameFrameWork.EduMiniGame>();
             if (tmpGame)
@@ -1305,7 +1325,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
         if (listAssetBundle.Count > 0)
         {
-            foreach (var game in listGame)
+            foreach (var game in listGame.Where(x => x != null))
             {
                 game.transform.localScale = Vector3.zero;
             }

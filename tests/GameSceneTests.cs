@@ -64,6 +64,40 @@ public class GameSceneTests
     }
 
     [Fact]
+    public void StepsWhosePackagesFailToLoadKeepTheirPlaceShowNothingAndCanBeSkipped()
+    {
+        // Part 1 starts with a story, a mini game, a large game and a racing game whose packages
+        // can't be loaded.
+        string server = TestApp.CopyServer();
+        string games = Path.Combine(server, "part", "1", "games.json");
+        JObject part = JObject.Parse(File.ReadAllText(games));
+        foreach (var (id, code) in new[] { (106, "22.1"), (105, "20.1"), (104, "12.1"), (103, "23.1") })
+        {
+            ((JArray)part["games"]).AddFirst(new JObject
+            {
+                ["id"] = id, ["platform_code"] = code, ["questions"] = new JArray(), ["files"] = new JArray(),
+                ["bundle"] = "img/cat.png"
+            });
+        }
+        File.WriteAllText(games, part.ToString());
+        TestApp.Start(null);
+        LocalPathUtils.domain = "file://" + server + "/";
+        SceneManager.LoadScene(DEFINESchool.SCENE_GAME);
+        Engine.Run(2);
+        Assert.Null(Engine.Find("LoadingPanel"));
+        Assert.NotNull(Engine.Find("Canvas"));
+
+        for (int i = 0; i < 4; i++)
+        {
+            Engine.PressKey(KeyCode.Escape);
+            Engine.Frame();
+            TestApp.Click("Skip");
+            Engine.Run(1);
+        }
+        Assert.Equal("cat", Card());
+    }
+
+    [Fact]
     public void NextAndPrevMoveTheCardsWithTheirSoundAndWrapWhileContinueShowsOnTheLastCard()
     {
         Enter();
