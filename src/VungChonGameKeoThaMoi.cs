@@ -13,7 +13,9 @@ public class VungChonGameKeoThaMoi : MonoBehaviour, IDropHandler, IEventSystemHa
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        // Snaps to -10 degrees, then swings to +10 and back for as long as the trigger lasts.
+        // Stops the swing of an earlier entry, then snaps to -10 degrees and swings to +10 and back
+        // for as long as the trigger lasts.
+        transform.DOKill();
         transform.DOLocalRotate(new Vector3(0, 0, -10), 0);
         transform.DOLocalRotate(new Vector3(0, 0, 10), 0.2f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear);
     }

@@ -131,7 +131,7 @@ namespace UnityEngine
 
     // file:// is read (or, with a body, written) at once; http(s) goes through HttpClient as real work that
     // the frame loop waits for between frames.
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient();
         readonly string url;
@@ -189,6 +189,8 @@ namespace UnityEngine
                 return task == null;
             }
         }
+
+        public void Dispose() => data = Array.Empty<byte>();
 
         public string error => isDone ? failure : null;
         public byte[] bytes => isDone ? data : Array.Empty<byte>();

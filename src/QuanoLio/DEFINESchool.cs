@@ -382,6 +382,7 @@ namespace QuanoLio
             {
                 Debug.Log("Error: " + _www.error + " --url: " + _url);
             }
+            _www.Dispose();
         }
 
         public static void SaveImage(string path, byte[] imageBytes)

@@ -133,7 +133,10 @@ namespace QuanoLio
         /// </summary>
         private void ShowNetworkError()
         {
-            Instantiate(_popupNetworkError, _canvasPopup);
+            if (_popupNetworkError)
+            {
+                Instantiate(_popupNetworkError, _canvasPopup);
+            }
         }
 
 
