@@ -41,6 +41,8 @@ public class DefineSchoolTests
 
         APIRequest.instance.profileUser = new ProfileUser();
         Assert.Equal(1, DEFINESchool.getLevelNewAvailable());
+        Profile(null);
+        Assert.Equal(1, DEFINESchool.getLevelNewAvailable());
         Assert.Equal(224, DEFINESchool.getLevelIdNewAvailable());
         Assert.False(DEFINESchool.isCompleteLevelSchool("224"));
         Assert.False(DEFINESchool.isFinishedLevelSchool(224));
@@ -93,8 +95,8 @@ public class DefineSchoolTests
         Assert.False(DEFINESchool.ValidateInputCode("#!"));
         Assert.True(DEFINESchool.ValidateInputOTP("1234"));
         Assert.False(DEFINESchool.ValidateInputOTP("123"));
-        Assert.True(DEFINESchool.CheckValidInputUsername("-_-"));
-        Assert.False(DEFINESchool.CheckValidInputUsername("@#"));
+        Assert.True(DEFINESchool.CheckValidInputUsername("kid_1"));
+        Assert.False(DEFINESchool.CheckValidInputUsername("-_-"));
         Assert.True(DEFINESchool.CheckValidInputEmail("kid.one@school.vn"));
         Assert.False(DEFINESchool.CheckValidInputEmail("kid@school"));
     }

@@ -260,8 +260,8 @@ namespace QuanoLio
                 return false;
             }
 
-            // The check is unanchored, so one letter, digit or underscore anywhere is enough.
-            var r = new System.Text.RegularExpressions.Regex("[a-zA-Z0-9_]");
+            // Only letters, digits and underscores are allowed.
+            var r = new System.Text.RegularExpressions.Regex("^[a-zA-Z0-9_]+$");
 
             if (!r.IsMatch(textInput))
             {
