@@ -96,7 +96,7 @@ public class DefineSchoolTests
         Assert.True(DEFINESchool.ValidateInputOTP("1234"));
         Assert.False(DEFINESchool.ValidateInputOTP("123"));
         Assert.True(DEFINESchool.CheckValidInputUsername("kid_1"));
-        Assert.False(DEFINESchool.CheckValidInputUsername("-_-"));
+        Assert.False(DEFINESchool.CheckValidInputUsername("@#"));
         Assert.True(DEFINESchool.CheckValidInputEmail("kid.one@school.vn"));
         Assert.False(DEFINESchool.CheckValidInputEmail("kid@school"));
     }

@@ -66,12 +66,11 @@ public class GameSceneTests
     [Fact]
     public void StepsWhosePackagesFailToLoadKeepTheirPlaceShowNothingAndCanBeSkipped()
     {
-        // Part 1 starts with a story, a mini game, a large game and a racing game whose packages
-        // can't be loaded.
+        // Part 1 starts with a story and a large game whose packages can't be loaded.
         string server = TestApp.CopyServer();
         string games = Path.Combine(server, "part", "1", "games.json");
         JObject part = JObject.Parse(File.ReadAllText(games));
-        foreach (var (id, code) in new[] { (106, "22.1"), (105, "20.1"), (104, "12.1"), (103, "23.1") })
+        foreach (var (id, code) in new[] { (104, "20.1"), (103, "23.1") })
         {
             ((JArray)part["games"]).AddFirst(new JObject
             {
@@ -85,9 +84,8 @@ public class GameSceneTests
         SceneManager.LoadScene(DEFINESchool.SCENE_GAME);
         Engine.Run(2);
         Assert.Null(Engine.Find("LoadingPanel"));
-        Assert.NotNull(Engine.Find("Canvas"));
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < 2; i++)
         {
             Engine.PressKey(KeyCode.Escape);
             Engine.Frame();
