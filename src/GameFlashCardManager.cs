@@ -6,8 +6,8 @@ using UnityEngine.UI.Extensions;
 using UnityEngine.UI;
 
 /// <summary>
-/// Flashcard activity: one card per question, stepped with Next/Prev; temp is the index of the
-/// shown card and is reported through the round callbacks.
+/// Flashcard activity: one card per question, stepped with Next/Prev; currentIndex is the index of
+/// the shown card and is reported through the round callbacks.
 /// </summary>
 public class GameFlashCardManager : MonoBehaviour
 {
@@ -41,13 +41,13 @@ public class GameFlashCardManager : MonoBehaviour
 	[SerializeField]
 	private GameObject _btnContinue;
 
-	private int temp;
+	private int currentIndex;
 
-	private GameFlashCardManager.IntroStateCallback mIntroStateCallback;
+	private IntroStateCallback mIntroStateCallback;
 
-	private GameFlashCardManager.NextRoundCallback mNextRoundCallback;
+	private NextRoundCallback mNextRoundCallback;
 
-	private GameFlashCardManager.GetRoundCallback mGetRoundCallback;
+	private GetRoundCallback mGetRoundCallback;
 
 	private void Start()
 	{
@@ -90,30 +90,30 @@ public class GameFlashCardManager : MonoBehaviour
 		for (int i = 0; i < data.questions.Count; i++)
 		{
 			int id = data.questions[i].id;
-			GameObject gameObject = UnityEngine.Object.Instantiate(imageContentPrefab, ParentImagesContent.transform);
-			gameObject.transform.GetChild(0).GetComponent<Image>().sprite = SetSpriteQuestionDirect(id);
-			gameObject.transform.GetChild(0).GetComponent<Image>().SetNativeSize();
-			gameObject.transform.GetChild(0).GetComponent<AudioSource>().clip = SetQuestionAudioClip(id);
-			listImageContent.Add(gameObject);
+			GameObject imageContent = Instantiate(imageContentPrefab, ParentImagesContent.transform);
+			imageContent.transform.GetChild(0).GetComponent<Image>().sprite = SetSpriteQuestionDirect(id);
+			imageContent.transform.GetChild(0).GetComponent<Image>().SetNativeSize();
+			imageContent.transform.GetChild(0).GetComponent<AudioSource>().clip = SetQuestionAudioClip(id);
+			listImageContent.Add(imageContent);
 		}
 		// Throws when there are no questions; only the first card is activated here.
-		listImageContent[0].SetActive(value: true);
+		listImageContent[0].SetActive(true);
 	}
 
 	/// <summary>
 	/// Matches sprites by resource name equal to the question id as text, for example id 7 matches
 	/// "7"; null when nothing matches.
 	/// </summary>
-	private Sprite SetSpriteQuestionDirect(int step)
+	private Sprite SetSpriteQuestionDirect(int questionId)
 	{
-		List<Sprite_Details> value = null;
-		if (step >= 0 && GameDataPool.resources[gameID.ToString()].allSprite.TryGetValue("quesImg", out value))
+		List<Sprite_Details> sprites;
+		if (questionId >= 0 && GameDataPool.resources[gameID.ToString()].allSprite.TryGetValue("quesImg", out sprites))
 		{
-			for (int i = 0; i < value.Count; i++)
+			for (int i = 0; i < sprites.Count; i++)
 			{
-				if (value[i].resourceName == step.ToString())
+				if (sprites[i].resourceName == questionId.ToString())
 				{
-					return value[i].sprite;
+					return sprites[i].sprite;
 				}
 			}
 		}
@@ -124,16 +124,16 @@ public class GameFlashCardManager : MonoBehaviour
 	/// Same lookup as the sprite, but by question id in the "audio" list; an unmatched id leaves
 	/// the card with no clip.
 	/// </summary>
-	private AudioClip SetQuestionAudioClip(int step)
+	private AudioClip SetQuestionAudioClip(int questionId)
 	{
-		List<Audio_Details> value = new List<Audio_Details>();
-		if (GameDataPool.resources[gameID.ToString()].allAudio.TryGetValue("audio", out value))
+		List<Audio_Details> audios;
+		if (GameDataPool.resources[gameID.ToString()].allAudio.TryGetValue("audio", out audios))
 		{
-			for (int i = 0; i < value.Count; i++)
+			for (int i = 0; i < audios.Count; i++)
 			{
-				if (value[i].resourceName.Equals(step.ToString()))
+				if (audios[i].resourceName.Equals(questionId.ToString()))
 				{
-					return value[i].audio;
+					return audios[i].audio;
 				}
 			}
 		}
@@ -142,47 +142,47 @@ public class GameFlashCardManager : MonoBehaviour
 
 	public void OnClickNext()
 	{
-		StartCoroutine(DelayTime());
+		StartCoroutine(ShowNextCard());
 	}
 
 	/// <summary>
-	/// Advances one card; stepping past the last card wraps to the first. For 3 cards temp goes 1,
-	/// 2, then back to 0.
+	/// Advances one card; stepping past the last card wraps to the first. For 3 cards
+	/// currentIndex goes 1, 2, then back to 0.
 	/// </summary>
-	private IEnumerator DelayTime()
+	private IEnumerator ShowNextCard()
 	{
 		timer = 0f;
-		temp++;
-		if (temp < listImageContent.Count)
+		currentIndex++;
+		if (currentIndex < listImageContent.Count)
 		{
-			_btnContinue.SetActive(value: false);
+			_btnContinue.SetActive(false);
 			btnPrev.GetComponent<Button>().interactable = true;
-			if (temp == listImageContent.Count - 1)
+			if (currentIndex == listImageContent.Count - 1)
 			{
 				isNextQuestion = false;
 			}
 			ParentImagesContent.transform.parent.GetComponent<ScrollSnap>().NextScreen();
 			// Half a second gives the scroll snap time to move before the new card's clip starts.
 			yield return new WaitForSeconds(0.5f);
-			listImageContent[temp].transform.GetChild(0).GetComponent<AudioSource>().Play();
+			listImageContent[currentIndex].transform.GetChild(0).GetComponent<AudioSource>().Play();
 		}
 		else
 		{
 			isNextQuestion = true;
-			temp = 0;
+			currentIndex = 0;
 			btnPrev.GetComponent<Button>().interactable = false;
 			ParentImagesContent.transform.parent.GetComponent<ScrollSnap>().ChangePage(0);
 			yield return new WaitForSeconds(0.5f);
-			listImageContent[temp].transform.GetChild(0).GetComponent<AudioSource>().Play();
+			listImageContent[currentIndex].transform.GetChild(0).GetComponent<AudioSource>().Play();
 		}
 		// Continue is shown only while the last card is displayed.
-		if (temp == listImageContent.Count - 1)
+		if (currentIndex == listImageContent.Count - 1)
 		{
-			_btnContinue.SetActive(value: true);
+			_btnContinue.SetActive(true);
 		}
 		else
 		{
-			_btnContinue.SetActive(value: false);
+			_btnContinue.SetActive(false);
 		}
 		DeliverGetRoundState();
 		gameManager?.UpdateGameSub();
@@ -190,7 +190,7 @@ public class GameFlashCardManager : MonoBehaviour
 
 	public void OnClickPrev()
 	{
-		StartCoroutine(DelayTime1());
+		StartCoroutine(ShowPreviousCard());
 	}
 
 	public void OnGameDone()
@@ -207,23 +207,23 @@ public class GameFlashCardManager : MonoBehaviour
 	/// <summary>
 	/// Steps back one card; at the first card only the Prev button is disabled.
 	/// </summary>
-	private IEnumerator DelayTime1()
+	private IEnumerator ShowPreviousCard()
 	{
 		timer = 0f;
 		isNextQuestion = true;
-		if (temp > 0)
+		if (currentIndex > 0)
 		{
-			_btnContinue.SetActive(value: false);
-			temp--;
+			_btnContinue.SetActive(false);
+			currentIndex--;
 			// Round state is reported before the wait, unlike Next, which reports it after its
 			// half-second delay.
 			DeliverGetRoundState();
 			gameManager?.UpdateGameSub();
 			ParentImagesContent.transform.parent.GetComponent<ScrollSnap>().PreviousScreen();
 			yield return new WaitForSeconds(0.5f);
-			listImageContent[temp].transform.GetChild(0).GetComponent<AudioSource>().Play();
+			listImageContent[currentIndex].transform.GetChild(0).GetComponent<AudioSource>().Play();
 		}
-		if (temp == 0)
+		if (currentIndex == 0)
 		{
 			btnPrev.GetComponent<Button>().interactable = false;
 		}
@@ -246,7 +246,7 @@ public class GameFlashCardManager : MonoBehaviour
 
 	public void DeliverNextRoundState()
 	{
-		mNextRoundCallback?.Invoke(gameID, temp);
+		mNextRoundCallback?.Invoke(gameID, currentIndex);
 	}
 
 	public void RegisterGetRoundCallback(GetRoundCallback callback)
@@ -256,6 +256,6 @@ public class GameFlashCardManager : MonoBehaviour
 
 	private void DeliverGetRoundState()
 	{
-		mGetRoundCallback?.Invoke(gameID, temp);
+		mGetRoundCallback?.Invoke(gameID, currentIndex);
 	}
 }

@@ -5,6 +5,6 @@ public class ImageContent : MonoBehaviour
 	private void OnEnable()
 	{
 		// Plays the clip on this object every time the card becomes active.
-		base.gameObject.GetComponent<AudioSource>().Play();
+		GetComponent<AudioSource>().Play();
 	}
 }
