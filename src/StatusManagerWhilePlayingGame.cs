@@ -219,16 +219,15 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             if(LessonAndPartIdentity.partIdentity is {Count: > 0})
             {
                 int idPart = mCurrentPartId;
-                var matchingIndex = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == idPart);
+                var partResources = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == idPart);
 
-                matchingIndex.statusDoneResources = false;
+                partResources.statusDoneResources = false;
                 
-                DataGameMapper da = new DataGameMapper();
-                da.StartNewData(idPart, true).Forget();
-                var StatusCheckResources = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == idPart);
+                DataGameMapper dataGameMapper = new DataGameMapper();
+                dataGameMapper.StartNewData(idPart, true).Forget();
                 // This waits with no timeout. If the download never sets statusDoneResources, the
                 // coroutine stays here for good.
-                yield return new WaitUntil(() => StatusCheckResources.statusDoneResources == true);
+                yield return new WaitUntil(() => partResources.statusDoneResources == true);
                 
                 assetBundleRequest = AssetBundle.LoadFromFileAsync(bundleDatapath);
                 yield return assetBundleRequest;
@@ -324,13 +323,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 DeletedFile(bundleData).Forget();
 
                 int idPart = mCurrentPartId;
-                var matchingIndex2 = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == idPart);
-                matchingIndex2.statusDoneResources = false;
+                var partResources = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == idPart);
+                partResources.statusDoneResources = false;
 
-                DataGameMapper da = new DataGameMapper();
-                da.StartNewData(idPart, true).Forget();
-                var xx = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == idPart);
-                yield return new WaitUntil(() => xx.statusDoneResources == true);
+                DataGameMapper dataGameMapper = new DataGameMapper();
+                dataGameMapper.StartNewData(idPart, true).Forget();
+                yield return new WaitUntil(() => partResources.statusDoneResources == true);
                 assetBundleRequest = AssetBundle.LoadFromFileAsync(bundleData);
                 yield return assetBundleRequest;
                 myLoadedAssetBundle = assetBundleRequest.assetBundle;
@@ -373,14 +371,13 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 DeletedFile(bundleData).Forget();
 
                 int idPart = mCurrentPartId;
-                var matchingIndex2 =
+                var partResources =
                     LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == idPart);
-                matchingIndex2.statusDoneResources = false;
+                partResources.statusDoneResources = false;
 
-                DataGameMapper da = new DataGameMapper();
-                da.StartNewData(idPart, true).Forget();
-                var xx = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == idPart);
-                yield return new WaitUntil(() => xx.statusDoneResources == true);
+                DataGameMapper dataGameMapper = new DataGameMapper();
+                dataGameMapper.StartNewData(idPart, true).Forget();
+                yield return new WaitUntil(() => partResources.statusDoneResources == true);
                 assetBundleRequest = AssetBundle.LoadFromFileAsync(bundleData);
                 yield return assetBundleRequest;
                 myLoadedAssetBundle = assetBundleRequest.assetBundle;
@@ -415,10 +412,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         }
     }
 
-    protected bool IsExtraGame(eGamePlatform flatform)
+    protected bool IsExtraGame(eGamePlatform platform)
     {
-        if (flatform == eGamePlatform.G_PLATFORM_EXTRA_RACING ||
-            flatform == eGamePlatform.G_PLATFORM_EXTRA_TRACING)
+        if (platform == eGamePlatform.G_PLATFORM_EXTRA_RACING ||
+            platform == eGamePlatform.G_PLATFORM_EXTRA_TRACING)
         {
             return true;
         }
@@ -570,7 +567,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 GameObject instanceGame = null;
                 // Platform 6 is loaded from Resources. Every other template code is used as an
                 // index into GameType and must be within range.
-                if (platform_id == 6)
+                if (platform_id == (int) eGamePlatform.G_PLATFORM_VIETCHU_BANNAU)
                 {
                     instanceGame = Instantiate(Resources.Load<GameObject>("GameVietChuNew_Resource"), gameRoot);
                 }
@@ -675,14 +672,14 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
                         break;
                     case (int) eGamePlatform.G_PLATFORM_LVL_2_14:
-                        GameFlashCardManager gsm = instanceGame.GetComponent<GameFlashCardManager>();
-                        if (gsm)
+                        GameFlashCardManager flashCard = instanceGame.GetComponent<GameFlashCardManager>();
+                        if (flashCard)
                         {
-                            gsm.gameID = mGameIdHasNextEndRound;
-                            gsm.gameID = getPartResources.listStepsId[i];
-                            gsm.RegisterIntroStateCallback(StartIntroByStep);
-                            gsm.RegisterNextRoundCallback(ShowStickerByStepAndRound);
-                            gsm.RegisterGetRoundCallback(GetCurrentRound);
+                            flashCard.gameID = mGameIdHasNextEndRound;
+                            flashCard.gameID = getPartResources.listStepsId[i];
+                            flashCard.RegisterIntroStateCallback(StartIntroByStep);
+                            flashCard.RegisterNextRoundCallback(ShowStickerByStepAndRound);
+                            flashCard.RegisterGetRoundCallback(GetCurrentRound);
                         }
 
                         break;
@@ -695,15 +692,15 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                         break;
 
                     case (int) eGamePlatform.G_PLATFORM_STORY_FLASHCARD:
-                        GameFlashCardStoryController gsm1 =
+                        GameFlashCardStoryController flashCardStory =
                             instanceGame.GetComponent<GameFlashCardStoryController>();
-                        if (gsm1)
+                        if (flashCardStory)
                         {
-                            gsm1.gameID = mGameIdHasNextEndRound;
-                            gsm1.gameID = getPartResources.listStepsId[i];
-                            gsm1.RegisterIntroStateCallback(StartIntroByStep);
-                            gsm1.RegisterNextRoundCallback(ShowStickerByStepAndRound);
-                            gsm1.RegisterGetRoundCallback(GetCurrentRound);
+                            flashCardStory.gameID = mGameIdHasNextEndRound;
+                            flashCardStory.gameID = getPartResources.listStepsId[i];
+                            flashCardStory.RegisterIntroStateCallback(StartIntroByStep);
+                            flashCardStory.RegisterNextRoundCallback(ShowStickerByStepAndRound);
+                            flashCardStory.RegisterGetRoundCallback(GetCurrentRound);
                         }
 
                         break;
@@ -743,14 +740,12 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 UpdateVolumeVideo(0);
             }
 
-            var temp = listGame[0]?.GetComponent<MiniGameFrameWork.EduMiniGame>();
-            if (temp)
+            var eduMiniGame = listGame[0]?.GetComponent<MiniGameFrameWork.EduMiniGame>();
+            if (eduMiniGame)
             {
                 yield return new WaitForSeconds(0.1f);
-                temp.StartIntro();
+                eduMiniGame.StartIntro();
             }
-
-            temp = null;
         }
         else
         {
@@ -854,10 +849,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 .platform_code.Split('.')[0]);
             switch (platform_id)
             {
-                case 7:
-                case 14:
-                case 15:
-                case 18:
+                case (int) eGamePlatform.G_PLATFORM_LVL_2_7:
+                case (int) eGamePlatform.G_PLATFORM_LVL_2_14:
+                case (int) eGamePlatform.G_PLATFORM_LVL_L2_15:
+                case (int) eGamePlatform.G_PLATFORM_REMOTE_VIDEO:
                     _step.point = 100;
                     break;
                 case 16:
@@ -1230,10 +1225,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             SoundManager.instance.PauseFxAndMusic();
             if (serialStep < listGame.Count && listGame[serialStep] != null)
             {
-                var tmpGame = listGame[serialStep].GetComponent<MiniGameFrameWork.EduMiniGame>();
-                if (tmpGame)
+                var eduMiniGame = listGame[serialStep].GetComponent<MiniGameFrameWork.EduMiniGame>();
+                if (eduMiniGame)
                 {
-                    tmpGame.OnPauseGame();
+                    eduMiniGame.OnPauseGame();
                 }
 
                 var storyCtrl = listGame[serialStep].GetComponent<StoryCtrl>();
@@ -1260,10 +1255,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         if (serialStep < listGame.Count && listGame[serialStep] != null)
         {
-            var tmpGame = listGame[serialStep].GetComponent<MiniGameFrameWork.EduMiniGame>();
-            if (tmpGame)
+            var eduMiniGame = listGame[serialStep].GetComponent<MiniGameFrameWork.EduMiniGame>();
+            if (eduMiniGame)
             {
-                tmpGame.OnResumeGame();
+                eduMiniGame.OnResumeGame();
             }
 
             var storyCtrl = listGame[serialStep].GetComponent<StoryCtrl>();
@@ -1282,17 +1277,17 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         if (!SceneManager.GetSceneByName(Define.SCENE_PART_RATING).isLoaded)
         {
-            GameObject temp = GameObject.FindGameObjectWithTag("PanelQuit");
-            if (temp == null)
+            GameObject panelQuit = GameObject.FindGameObjectWithTag("PanelQuit");
+            if (panelQuit == null)
             {
                 action.Invoke(true);
-                temp = Instantiate(panelQuitPrefab, canvas_2);
-                temp.GetComponent<Canvas>().overrideSorting = true;
+                panelQuit = Instantiate(panelQuitPrefab, canvas_2);
+                panelQuit.GetComponent<Canvas>().overrideSorting = true;
             }
             else
             {
                 action.Invoke(false);
-                Destroy(temp);
+                Destroy(panelQuit);
             }
         }
     }
@@ -1368,15 +1363,15 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         SoundManager.instance.StopfxSource();
 
         Caching.ClearCache();
-        // DelayTime sets timeScale back to 1 first, because the 0.1 second wait would never finish
-        // while the game is paused.
-        StartCoroutine(DelayTime());
+        // DelayTimeToQuit sets timeScale back to 1 first, because the 0.1 second wait would never
+        // finish while the game is paused.
+        StartCoroutine(DelayTimeToQuit());
         DataManager.Instance.jalnenixState.stateGame = STATE_GAME.QUIT;
         OnUserQuitPart();
         FullScreen.instance.ShowPortraid();
     }
 
-    IEnumerator DelayTime()
+    IEnumerator DelayTimeToQuit()
     {
         Time.timeScale = 1;
         AudioListener.volume = 1;
@@ -1523,11 +1518,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     return;
                 }
 
-                var tmpGame = APIRequest.instance.school_PartInfo.data.lstGame.FirstOrDefault(x => x.gameId == GetCurrentStepId());
+                var stepDetail = APIRequest.instance.school_PartInfo.data.lstGame.FirstOrDefault(x => x.gameId == GetCurrentStepId());
 
-                if (tmpGame != null)
+                if (stepDetail != null)
                 {
-                    DataManager.Instance.quanoLioConfig.isUsingVolumeDefault = tmpGame.isUsingVolumeDefault;
+                    DataManager.Instance.quanoLioConfig.isUsingVolumeDefault = stepDetail.isUsingVolumeDefault;
                 }
             }
         }
