@@ -124,7 +124,7 @@ namespace QuanoLio
             int _levelIdLast = -1;
             if (APIRequest.instance.profileUser.data == null || APIRequest.instance.profileUser.data.schoolLastLog == null)
             {
-                _levelIdLast = 224;
+                _levelIdLast = ID_LEVEL_DEFAULT;
             }
             else
             {
@@ -446,11 +446,11 @@ namespace QuanoLio
         {
             bool _saveIDLesson = PlayerPrefs.GetInt(LESSON_HAS_DOWNLOADED) == _idLesson;
             string folderPathAudio = $"{Application.persistentDataPath}/{"AudioClip"}/{_idLesson}";
-            string folderPatchAsset = $"{Application.persistentDataPath}/{"GameData"}/{_idLesson}";
-            string folderPatchVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{_idLesson}";
+            string folderPathAsset = $"{Application.persistentDataPath}/{"GameData"}/{_idLesson}";
+            string folderPathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{_idLesson}";
             bool _hasFolderAudio = Directory.Exists(folderPathAudio);
-            bool _hasFolderAsset = Directory.Exists(folderPatchAsset);
-            bool _hasFolderVideo = Directory.Exists(folderPatchVideo);
+            bool _hasFolderAsset = Directory.Exists(folderPathAsset);
+            bool _hasFolderVideo = Directory.Exists(folderPathVideo);
             if (_saveIDLesson && (_hasFolderAudio | _hasFolderAsset | _hasFolderVideo))
             {
                 return true;

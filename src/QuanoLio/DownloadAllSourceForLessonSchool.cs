@@ -54,9 +54,9 @@ namespace QuanoLio
             callback.Invoke(_isSuccess);
         }
 
-        public void CallbackListGame(bool callback)
+        public void CallbackListGame(bool _isSuccess)
         {
-            if (callback)
+            if (_isSuccess)
             {
                 if (APIRequest.instance.dataListGame.games != null)
                 {

@@ -17,7 +17,7 @@ namespace QuanoLio
         {
             mCurrentPartID = _idPart;
             // Find returns null when the part is not listed, and the next line would then fail.
-            currentPartResourcesStatus = LessonAndPartIdentity.partIdentity.Find((PartResourcesStatus a) => a.partIdentity == mCurrentPartID);
+            currentPartResourcesStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == mCurrentPartID);
             if (DataGameMapper.IsInstanceExists(mCurrentPartID, currentPartResourcesStatus.currentPartCode, currentPartResourcesStatus.currentGender, currentPartResourcesStatus.currentFlow))
             {
                 var dataGameMapper = DataGameMapper.GetInstanceByPartId(mCurrentPartID, currentPartResourcesStatus.currentPartCode, currentPartResourcesStatus.currentGender, currentPartResourcesStatus.currentFlow);

@@ -65,7 +65,7 @@ namespace QuanoLio
 		{
 			if (APIRequest.instance.school_PartInfo == null || APIRequest.instance.school_PartInfo.data == null)
 				return;
-			School_StepDetail school_StepDetail = APIRequest.instance.school_PartInfo.data.lstGame.FirstOrDefault((School_StepDetail x) => x.gameId == _gameId);
+			School_StepDetail school_StepDetail = APIRequest.instance.school_PartInfo.data.lstGame.FirstOrDefault(x => x.gameId == _gameId);
 			if (school_StepDetail != null)
 			{
 				if (school_StepDetail.roundList == null)
@@ -78,9 +78,9 @@ namespace QuanoLio
 					DEFINESchool.CURRENT_ROUND = school_StepDetail.roundIndex;
 					ShowData();
 				}
-				else if (school_StepDetail.roundList.Any((School_RoundDetail y) => y.roundPosition == _roundId))
+				else if (school_StepDetail.roundList.Any(y => y.roundPosition == _roundId))
 				{
-					School_RoundDetail school_RoundDetail = school_StepDetail.roundList.FirstOrDefault((School_RoundDetail y) => y.roundPosition == _roundId);
+					School_RoundDetail school_RoundDetail = school_StepDetail.roundList.FirstOrDefault(y => y.roundPosition == _roundId);
 					if (school_RoundDetail != null)
 					{
 						DEFINESchool.CURRENT_ROUND = school_RoundDetail.roundIndex;
@@ -96,7 +96,7 @@ namespace QuanoLio
 
 			// A TOTAL_ROUND of zero makes this division invalid. For example, 2/5 gives a fill of
 			// 0.4, an angle of 144, then 54, then -54 degrees.
-			float value = (float)DEFINESchool.CURRENT_ROUND / (float)DEFINESchool.TOTAL_ROUND;
+			float value = (float)DEFINESchool.CURRENT_ROUND / DEFINESchool.TOTAL_ROUND;
 			_slider.fillAmount = value;
 
 			float angle = _slider.fillAmount * 360f;
