@@ -225,7 +225,7 @@ namespace UnityEngine
             return s == null || s == plain ? "" : " " + label + "=" + s;
         }
 
-        // Step (d): boxes (world position ± size / 2) that start or stop overlapping.
+        // Each frame after Update: boxes (world position ± size / 2) that start or stop overlapping.
         static void Triggers()
         {
             List<BoxCollider2D> boxes = SceneObjects().SelectMany(go => go.Components<BoxCollider2D>()).Where(b => b.enabled).ToList();
@@ -261,7 +261,7 @@ namespace UnityEngine
             return Math.Abs(a.x - b.x) * 2f < sizeA.x + sizeB.x && Math.Abs(a.y - b.y) * 2f < sizeA.y + sizeB.y;
         }
 
-        // Steps (e) and (h): resumes the coroutines whose wait is over.
+        // Each frame after the triggers, and again at its end: resumes the coroutines whose wait is over.
         static void Resume(bool endOfFrame)
         {
             foreach (Coroutine c in coroutines.ToArray())
@@ -281,7 +281,8 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        // Step (g): the per-frame waits (UniTask, async loads), then the posted continuations, until quiet.
+        // Each frame after the tweens: the per-frame waits (UniTask, async loads), then the posted
+        // continuations, until quiet.
         static void Drain()
         {
             int budget = 10000;
@@ -300,7 +301,7 @@ namespace UnityEngine
             while (context.Run(ref budget));
         }
 
-        // Runs a check at step (g) of every frame until it returns true.
+        // Runs a check in Drain every frame until it returns true.
         internal static void Wait(Func<bool> finished) => waits.Add(finished);
 
         internal static void NextFrame(Action action)
@@ -488,7 +489,7 @@ namespace UnityEngine
             }
         }
 
-        // The frame loop's context: what is posted to it runs at step (g).
+        // The frame loop's context: what is posted to it runs in Drain.
         sealed class FrameContext : SynchronizationContext
         {
             internal readonly ConcurrentQueue<(SendOrPostCallback, object)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();

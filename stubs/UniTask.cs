@@ -1,5 +1,5 @@
 // Stand-in for UniTask (Cysharp.Threading.Tasks): UniTask, UniTask<T> and UniTaskVoid wrap a Task and can be
-// the return type of async methods. The waits are checked by the frame loop once a frame (step g), and
+// the return type of async methods. The waits are checked by the frame loop once a frame, and
 // continuations come back to the loop through its SynchronizationContext.
 using System;
 using System.Runtime.CompilerServices;
@@ -22,7 +22,7 @@ namespace Cysharp.Threading.Tasks
         // An exception is logged, not thrown.
         public void Forget() => Watch(task);
 
-        // Checked once a frame (step g); a throwing predicate faults the task.
+        // Checked once a frame; a throwing predicate faults the task.
         public static UniTask WaitUntil(Func<bool> predicate)
         {
             var source = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
